@@ -1,0 +1,65 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Fades a covering sprite out before a dialogue and back in when it ends.
+/// </summary>
+public class DialogueBox : MonoBehaviour
+{
+    [SerializeField] private List<LinkedDialogue> dialogues = new();
+    [SerializeField] private SpriteRenderer HidingBox;
+    [SerializeField] private float fadeDuration = 0.75f;
+    private bool canStartDialogue;
+
+    private void Start()
+    {
+        Color color = HidingBox.color;
+        // The box starts fully opaque so it hides what is behind it until talked to.
+        HidingBox.color = new Color(color.r, color.g, color.b, 1f);
+    }
+
+    public void StartDialogue()
+    {
+        if (canStartDialogue == true)
+        {
+            return;
+        }
+
+        Action cd = () => {
+            DialogueManager.Instance.StartDialogue(dialogues, EndDialogue);
+            return;
+        };
+        canStartDialogue = false;
+        // The dialogue starts only after the fade-out finishes.
+        StartCoroutine(Fade(cd, true));
+    }
+
+    public void EndDialogue()
+    {
+        Action cb = () => {canStartDialogue = true;
+            return;
+        };
+
+       
+        StartCoroutine(Fade(cb, false));
+
+    }
+
+    public IEnumerator Fade(Action onEnd, bool disappear)
+    {
+        float timer = 0;
+        Color colorTemp = HidingBox.color;
+        // Lerps from the colour at the start of the fade, so a fade started mid-way keeps going
+        // from the current alpha.
+        while (timer < fadeDuration)
+        {
+            HidingBox.color = Color.Lerp(colorTemp, new(colorTemp.r, colorTemp.g, colorTemp.b, disappear ? 0 : 1), timer / fadeDuration);
+            timer += Time.deltaTime;
+            yield return null;
+        }
+        HidingBox.color = new(colorTemp.r, colorTemp.g, colorTemp.b, disappear ? 0 : 1);
+        onEnd?.Invoke();
+    }
+}
