@@ -29,7 +29,7 @@ public class DialogueManager : MonoBehaviour
             EndDialogue();
         }
 
-        this.dialogues = dialogues;
+        this.dialogues = new List<LinkedDialogue>(dialogues);
         this.onEnd = onEnd;
         currentIndex = 0;
         currentDialogueIndex = 0;
@@ -79,7 +79,7 @@ public class DialogueManager : MonoBehaviour
 
     public void EndDialogue()
     {
-        // Clears the caller's list, since StartDialogue keeps that list rather than a copy.
+        // Clears the copy StartDialogue made; the caller's list stays as it was.
         dialogues.Clear();
         currentIndex = -1;
         currentDialogueIndex = -1;

@@ -77,7 +77,7 @@ public class Enemy : MonoBehaviour, IDamageable
     public float OutOfViewTimeToStopFollow => outOfViewTimeToStopFollowingPlayer;
 
 
-    private Vector2 rightDirection;
+    private Vector2 rightDirection = Vector2.right;
 
     private void Awake()
     {
@@ -161,10 +161,9 @@ public class Enemy : MonoBehaviour, IDamageable
             }
         }
 
-        // Suspicion decays only on frames with no player seen. Nothing clamps it at zero, so after
-        // a long quiet spell it must climb back before the bar reappears.
+        // Suspicion decays only on frames with no player seen, and no further than zero.
         if (player == null)
-            suspectTimer -= Time.deltaTime;
+            suspectTimer = Mathf.Max(0, suspectTimer - Time.deltaTime);
 
         // Check if max suspects
         if ((suspectMaxTimer - suspectTimer) < 0.1f)
@@ -197,6 +196,7 @@ public class Enemy : MonoBehaviour, IDamageable
         Vector3 scale = transform.localScale;
         scale.x = facingRight ? Mathf.Abs(scale.x) : -Mathf.Abs(scale.x);
         transform.localScale = scale;
+        rightDirection = facingRight ? Vector2.right : Vector2.left;
     }
 
     public bool IsGrounded()

@@ -79,7 +79,9 @@ public class EnemyJumpState : EnemyState
         {
             if (tryAgain)
             {
-                CalculateJump(new Vector2(-offset.x, offset.y), false);
+                // offset is mirrored already and the retry mirrors it again, so the sign is undone
+                // here for the retry to land on the other side.
+                CalculateJump(new Vector2(switchLeft ? offset.x : -offset.x, offset.y), false);
             }
             else
             {
