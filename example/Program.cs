@@ -114,6 +114,7 @@ static class Program
         UnityEngine.SceneManagement.SceneManager.LoadScene("Level");
 
         bool attacking = false, saved = false;
+        string state = "patrol";
         for (int frame = 1; frame <= 400; frame++)
         {
             // Frames are paced in real time, as the scripts' awaited delays are.
@@ -126,6 +127,11 @@ static class Program
             {
                 saved = true;
                 Console.WriteLine($"frame {frame}: checkpoint saved: {File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json"))}");
+            }
+            if (state != EnemyState())
+            {
+                state = EnemyState();
+                Console.WriteLine($"frame {frame}: the enemy switches to {state} at suspicion {Suspicion():F2}, {Vector3.Distance(enemy.transform.position, player.transform.position):F2} from the player");
             }
             if (!attacking && enemy.animator.GetCurrentAnimatorStateInfo(0).IsName("defaultAttack"))
             {

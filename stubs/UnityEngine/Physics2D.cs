@@ -125,11 +125,7 @@ namespace UnityEngine
         public static Vector2 gravity = new Vector2(0, -9.81f);
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
-        internal static void Reset()
-        {
-            gravity = new Vector2(0, -9.81f);
-            touching.Clear();
-        }
+        internal static void Reset() => touching.Clear();
 
         internal static Collider2D[] Colliders() => Object.FindObjectsByType<Collider2D>(FindObjectsSortMode.None).Where(c => c.enabled).ToArray();
 

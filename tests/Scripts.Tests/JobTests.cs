@@ -491,9 +491,12 @@ public class JobTests
         Scene.Reset();
         var emitters = Enumerable.Range(0, 3).Select(i => Scene.Make("Emitter", i, 0)).ToList();
         Scene.Make<SmokeEmitter>(0, 0).Set("m_Emitter", emitters).Set("delay", 0.1f);
-        Host.Frame(0.02f);
-        Assert.Equal(new[] { true, false, false }, emitters.Select(e => e.activeSelf));
-        Host.Frame(0.11f);
+        foreach (float step in new[] { 0.02f, 0.05f })
+        {
+            Host.Frame(step);
+            Assert.Equal(new[] { true, false, false }, emitters.Select(e => e.activeSelf));
+        }
+        Host.Frame(0.06f);
         Assert.Equal(new[] { true, true, false }, emitters.Select(e => e.activeSelf));
     }
 
