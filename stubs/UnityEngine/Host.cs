@@ -124,7 +124,7 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
-        internal static void AwakeNew()
+        static void AwakeNew()
         {
             foreach (MonoBehaviour b in Ordered().Where(b => !b.awoken))
             {
@@ -184,8 +184,6 @@ namespace UnityEngine
             go.destroyed = true;
             objects.Remove(go);
         }
-
-        internal static void DestroyComponent(Component component) => DestroyComponent(component, component.gameObject.activeInHierarchy);
 
         static void DestroyComponent(Component component, bool active)
         {

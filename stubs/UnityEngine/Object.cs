@@ -25,24 +25,12 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
 
-        public override string ToString() => name;
-
+        /// <summary>
+        /// The scripts destroy whole objects only; the object goes at once, with its children.
+        /// </summary>
         public static void Destroy(Object obj)
         {
-            if (IsNull(obj)) return;
-            if (obj is GameObject go)
-            {
-                Host.DestroyObject(go);
-            }
-            else if (obj is Component component)
-            {
-                Host.DestroyComponent(component);
-                component.gameObject.components.Remove(component);
-            }
-            else
-            {
-                obj.destroyed = true;
-            }
+            if (obj is GameObject go && !IsNull(go)) Host.DestroyObject(go);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Host.Clone(original, parent, null);
@@ -116,19 +104,13 @@ namespace UnityEngine
             if (activeSelf == value) return;
             bool wasActive = activeInHierarchy;
             activeSelf = value;
-            if (wasActive && !value)
+            if (!wasActive || value) return;
+            foreach (Transform t in transform.Hierarchy())
             {
-                foreach (Transform t in transform.Hierarchy())
+                foreach (Component component in t.gameObject.components)
                 {
-                    foreach (Component component in t.gameObject.components)
-                    {
-                        if (component is MonoBehaviour behaviour && behaviour.enabled && behaviour.awoken) Host.Send(behaviour, "OnDisable");
-                    }
+                    if (component is MonoBehaviour behaviour && behaviour.enabled && behaviour.awoken) Host.Send(behaviour, "OnDisable");
                 }
-            }
-            else if (value && Host.playing)
-            {
-                Host.AwakeNew();
             }
         }
 
