@@ -33,6 +33,7 @@ public class DialogueManager : MonoBehaviour
         this.onEnd = onEnd;
         currentIndex = 0;
         currentDialogueIndex = 0;
+        timer = 0;
         SetupDialogue();
 
         inDialogue = true;

@@ -5,10 +5,10 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps every ISaveable on an object with a SaveableTransform, writes their state to a JSON file
-/// and restores it when the scene starts. It starts before the other scripts, so their Start sees
-/// the restored state.
+/// and restores it when the scene starts. It starts after the other scripts, so their Start does not
+/// overwrite the restored state.
 /// </summary>
-[DefaultExecutionOrder(-100)]
+[DefaultExecutionOrder(100)]
 public class SavingSystem : MonoBehaviour
 {
     public static SavingSystem Instance;

@@ -272,7 +272,7 @@ public class JobTests
     public void SaveAndLoadRestoresPlayerDefeatedEnemiesAndCamera()
     {
         Scene.Reset();
-        Damageable enemy = null;
+        Damageable enemy = null, wounded = null;
         CameraPointSettings point = null;
         Host.AddScene("Level", () =>
         {
@@ -280,18 +280,24 @@ public class JobTests
             Scene.Box("Checkpoint", 3, 1, 1, 2, true).gameObject.AddComponent<Checkpoint>();
             enemy = Scene.Make<Damageable>(-3, 0.5f, typeof(SaveableTransform));
             enemy.GetComponent<SaveableTransform>().Set("id", 4);
+            wounded = Scene.Make<Damageable>(-6, 0.5f, typeof(SaveableTransform));
+            wounded.GetComponent<SaveableTransform>().Set("id", 6);
             point = Scene.Make<CameraPointSettings>(8, 4, typeof(SaveableTransform)).Set("changeSize", true).Set("cameraSize", 8f);
             point.Set("target", point.transform).GetComponent<SaveableTransform>().Set("id", 5);
         });
         SceneManager.LoadScene("Level");
         Scene.Play(1);
         enemy.TakeDamage(100);
+        wounded.TakeDamage(30);
+        Scene.player.GetComponent<Damageable>().TakeDamage(45);
         point.SetCamera();
         Scene.player.transform.position = new Vector3(3, 0.5f, 0);
         Scene.Play(60);
         SceneManager.LoadScene(0);
         Scene.Play(60);
         Assert.True(enemy == null);
+        Assert.Equal(55f, Scene.player.GetComponent<Damageable>().CaptureState()[0]);
+        Assert.Equal(70f, wounded.CaptureState()[0]);
         Scene.Near(new Vector3(3, 1, 0), Scene.player.transform.position, 0.6f);
         Assert.Equal(8, Camera.main.orthographicSize);
         Scene.Near(new Vector3(8, 4, -10), Camera.main.transform.position, 0.05f);

@@ -151,9 +151,25 @@ public class RuleTests
         Scene.Play(7);
         Assert.Equal("A2", Scene.Bubble());
         talk.StartDialogue();
-        Scene.Play(1);
+        Scene.Play(5);
         Assert.Equal("A1", Scene.Bubble());
         Assert.Single(lines);
+    }
+
+    [Fact]
+    public void DialogueStartedAfterAnotherShowsItsFirstLineForItsWholeDelay()
+    {
+        Scene.Reset();
+        Scene.Level();
+        var first = Scene.Make<DialogueInteraction>(0, 2).Set("dialogues", new List<LinkedDialogue> { Scene.Lines(Scene.player.transform, "A1") });
+        var second = Scene.Make<DialogueInteraction>(0, 2).Set("dialogues", new List<LinkedDialogue> { Scene.Lines(Scene.player.transform, "B1", "B2") });
+        Scene.Play(1);
+        first.StartDialogue();
+        Scene.Play(10);
+        Assert.Null(Scene.Bubble());
+        second.StartDialogue();
+        Scene.Play(4);
+        Assert.Equal("B1", Scene.Bubble());
     }
 
     [Fact]
