@@ -161,8 +161,8 @@ public class CameraController : MonoBehaviour, ISaveable
             TargetToPlayer();
         }
 
-        // Re-running the point's SetCamera can start a size tween and change the lock, and the
-        // saved values below then overwrite size and height.
+        // Re-running the point's SetCamera can start a size tween and change the lock; the tween is
+        // stopped and the saved values below then overwrite size and height.
         if(target.TryGetComponent(out CameraPointSettings camera))
         {
             defaultPoint = camera;
@@ -171,6 +171,10 @@ public class CameraController : MonoBehaviour, ISaveable
         else
         {
             defaultPoint = null;
+        }
+        if (oldSizeCoRoutine != null)
+        {
+            StopCoroutine(oldSizeCoRoutine);
         }
         Camera.main.orthographicSize = (float)state[1];
         renderWallsPixelatedCamera.orthographicSize = (float)state[1];

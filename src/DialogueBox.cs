@@ -31,8 +31,9 @@ public class DialogueBox : MonoBehaviour
             DialogueManager.Instance.StartDialogue(dialogues, EndDialogue);
             return;
         };
-        canStartDialogue = false;
-        // The dialogue starts only after the fade-out finishes.
+        canStartDialogue = true;
+        // The dialogue starts only after the fade-out finishes; until then, and while it runs,
+        // further calls return above.
         StartCoroutine(Fade(cd, true));
     }
 

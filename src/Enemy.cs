@@ -102,6 +102,10 @@ public class Enemy : MonoBehaviour, IDamageable
         currentState?.OnExit();
         EnemyState old = currentState;
         currentState = newState;
+        // Back on patrol suspicion starts over, so a full bar does not switch straight back to
+        // attack.
+        if (newState == patrolState)
+            suspectTimer = 0;
 
         if (callOnEnter)
             currentState.OnEnter(old);

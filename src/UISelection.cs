@@ -60,6 +60,9 @@ public class UISelection : MonoBehaviour
     public void ActiveElementAsParent(bool value)
     {
         activElementIsParent = value;
+        // Leaving parent mode hands activeElement back to Update, which shows the cursor again.
+        if (!value)
+            activeElement = null;
     }
 
     public void NextIndex(InputAction.CallbackContext context)
@@ -76,7 +79,7 @@ public class UISelection : MonoBehaviour
             if (activElementIsParent)
                 activeElement = selectParent;
 
-            if (activeElement.TryGetComponent(out IUISelectable selectable))
+            if (activeElement != null && activeElement.TryGetComponent(out IUISelectable selectable))
             {
                 selectable.Right();
             }
@@ -103,7 +106,7 @@ public class UISelection : MonoBehaviour
             if (activElementIsParent)
                 activeElement = selectParent;
 
-            if (activeElement.TryGetComponent(out IUISelectable selectable))
+            if (activeElement != null && activeElement.TryGetComponent(out IUISelectable selectable))
             {
                 selectable.Left();
             }

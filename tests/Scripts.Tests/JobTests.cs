@@ -291,6 +291,7 @@ public class JobTests
         wounded.TakeDamage(30);
         Scene.player.GetComponent<Damageable>().TakeDamage(45);
         point.SetCamera();
+        Scene.Play(60);
         Scene.player.transform.position = new Vector3(3, 0.5f, 0);
         Scene.Play(60);
         SceneManager.LoadScene(0);
@@ -389,12 +390,14 @@ public class JobTests
         Scene.Play(2);
         Assert.InRange(cover.color.a, 0.01f, 0.99f);
         Assert.Null(Scene.Bubble());
+        box.StartDialogue();
         var seen = new List<string>();
         for (int i = 0; i < 40; i++)
         {
             Scene.Play(1);
             if (Scene.Bubble() != null && seen.LastOrDefault() != Scene.Bubble()) seen.Add(Scene.Bubble());
             if (i == 5) Scene.Near(Camera.main.WorldToScreenPoint(speaker.position), DialogueManager.Instance.transform.GetChild(0).position);
+            if (i == 10) Assert.Equal(0, cover.color.a);
         }
         Assert.Equal(new[] { "A1", "A2", "B1" }, seen);
         Assert.Null(Scene.Bubble());

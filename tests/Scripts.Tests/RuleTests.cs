@@ -50,6 +50,19 @@ public class RuleTests
     }
 
     [Fact]
+    public void EnemyThatGaveUpAFullSuspicionChaseStaysOnPatrol()
+    {
+        Scene.Reset();
+        Scene.Level(-1.5f);
+        var enemy = Scene.Flyer(0, 0.5f);
+        Assert.True(Scene.PlayUntil(() => enemy.IsInState<EnemyAttackPlayer>()));
+        Scene.player.transform.position = new Vector3(40, 0.5f, 0);
+        Assert.True(Scene.PlayUntil(() => enemy.IsInState<EnemyPatrolState>()));
+        Host.Frame(0.01f);
+        Assert.True(enemy.IsInState<EnemyPatrolState>());
+    }
+
+    [Fact]
     public void JumpImpulsesMatchTheirWorkedValuesAndTheReducer()
     {
         Scene.Reset();
@@ -123,6 +136,7 @@ public class RuleTests
         menu.cursor = Scene.Make("Cursor", 0, 0).transform;
         menu.Set("selectParent", list);
         var go = new InputAction.CallbackContext(true);
+        menu.NextIndex(go);
         Scene.Play(1);
         menu.PreviousIndex(go);
         Scene.Play(1);
@@ -137,6 +151,9 @@ public class RuleTests
         Scene.Play(1);
         Assert.Equal((2, 1), (left, right));
         Assert.False(menu.cursor.gameObject.activeSelf);
+        menu.ActiveElementAsParent(false);
+        Scene.Play(1);
+        Assert.True(menu.cursor.gameObject.activeSelf);
     }
 
     [Fact]
