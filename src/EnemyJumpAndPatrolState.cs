@@ -92,8 +92,8 @@ public class EnemyJumpAndPatrolState : EnemyState
 
         switchLeft = path[actualIndex].position.x < enemy.transform.position.x;
         // Velocity is speed × deltaTime, so speed must be large; speed 100 at a 0.02 step gives 2
-        // units/s. This overwrites a jump's horizontal velocity on the next tick.
-        rb.linearVelocityX = (switchLeft ? -1 : 1) * Time.deltaTime * speed;
+        // units/s. It is set only on the ground and not while rising, so a jump keeps its arc.
+        if (isGrounded && rb.linearVelocity.y <= 0f) rb.linearVelocityX = (switchLeft ? -1 : 1) * Time.deltaTime * speed;
     }
 
     /// <summary>
