@@ -10,20 +10,20 @@ public class DeathZone : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.TryGetComponent(out Damageable damage))
+        if (collision.TryGetComponent(out Damageable damageable))
         {
             if (filterOnlyPlayer)
             {
-                if (damage.gameObject.CompareTag("Player"))
+                if (damageable.gameObject.CompareTag("Player"))
                 {
-                    damage.Die();
+                    damageable.Die();
                     // The death sound plays only in the player-only mode.
                     AudioSource.PlayClipAtPoint(deathSound, transform.position);
                 }
             }
             else
             {
-                damage.Die();
+                damageable.Die();
             }
         }
     }

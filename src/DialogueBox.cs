@@ -27,24 +27,24 @@ public class DialogueBox : MonoBehaviour
             return;
         }
 
-        Action cd = () => {
+        Action onFadedOut = () => {
             DialogueManager.Instance.StartDialogue(dialogues, EndDialogue);
             return;
         };
         canStartDialogue = true;
         // The dialogue starts only after the fade-out finishes; until then, and while it runs,
         // further calls return above.
-        StartCoroutine(Fade(cd, true));
+        StartCoroutine(Fade(onFadedOut, true));
     }
 
     public void EndDialogue()
     {
-        Action cb = () => {canStartDialogue = true;
+        Action onFadedIn = () => {canStartDialogue = true;
             return;
         };
 
        
-        StartCoroutine(Fade(cb, false));
+        StartCoroutine(Fade(onFadedIn, false));
 
     }
 

@@ -11,9 +11,9 @@ public class EnemyAttackPlayerJump : EnemyJumpState
     /// </summary>
     public override void CalculateJump(Vector2 offset, bool tryAgain)
     {
-        bool switchLeft = player.position.x > enemy.transform.position.x;
-        offset.x = switchLeft ? Mathf.Abs(offset.x) : -Mathf.Abs(offset.x);
-        enemy.Flip(switchLeft);
+        bool playerOnRight = player.position.x > enemy.transform.position.x;
+        offset.x = playerOnRight ? Mathf.Abs(offset.x) : -Mathf.Abs(offset.x);
+        enemy.Flip(playerOnRight);
         Vector3 targetPos = Vector3.zero;
         // Near the player it jumps straight onto the player's position. For example, offset.x 4
         // means closer than 7 units.

@@ -7,9 +7,9 @@ public class HealingObject : MonoBehaviour
     {
         // Only a Player-tagged collider with Damageable is healed, and the pickup is destroyed
         // only then.
-        if (collision.CompareTag("Player") && collision.TryGetComponent<Damageable>(out var damage))
+        if (collision.CompareTag("Player") && collision.TryGetComponent<Damageable>(out var damageable))
         {
-            damage.Heal(heal);
+            damageable.Heal(heal);
             Destroy(gameObject);
         }
     }

@@ -55,12 +55,12 @@ public class HealthBarManager : MonoBehaviour
         }
     }
 
-    public void RemoveBar(HealthBar damageable)
+    public void RemoveBar(HealthBar healthBar)
     {
         // Reverse lookup by bar; linear in the number of bars, and it stops at the first match.
         for (int i = 0; i < healthBars.Values.Count; i++)
         {
-            if (healthBars.Values.ElementAt(i) == damageable)
+            if (healthBars.Values.ElementAt(i) == healthBar)
             {
                 RemoveBar(healthBars.Keys.ElementAt(i));
                 break;

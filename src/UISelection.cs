@@ -40,8 +40,8 @@ public class UISelection : MonoBehaviour
                 // GetWorldCorners fills the corners as bottom-left, top-left, top-right,
                 // bottom-right, so this is the midpoint of the right edge. For x 100..300 and y
                 // 50..90 it gives (300, 70).
-                var bottomRightCorner = (corners[2] + corners[3]) / 2;
-                cursor.position = bottomRightCorner;
+                var rightEdgeMiddle = (corners[2] + corners[3]) / 2;
+                cursor.position = rightEdgeMiddle;
                 cursor.gameObject.SetActive(true);
             }
             else
