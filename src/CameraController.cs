@@ -54,8 +54,7 @@ public class CameraController : MonoBehaviour, ISaveable
 
         // Lerp by speed * deltaTime gives an exponential-style ease; a product of 1 or more lands
         // on the target in one frame.
-        Vector3 pos = Vector3.Lerp(transform.position, newPos, speed * Time.deltaTime);
-        transform.position = pos;
+        transform.position = Vector3.Lerp(transform.position, newPos, speed * Time.deltaTime);
     }
 
     public void ChangeTarget(Transform t)
