@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job of ../shared/JOBS.md, each started the way the job starts.
+/// One test for each thing the scripts do, each started the way the game starts it.
 /// </summary>
 public class JobTests
 {

@@ -4,7 +4,7 @@ using UnityEngine.InputSystem;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on, and the four mended slips.
+/// The rules the scripts rest on, and the faults that were mended.
 /// </summary>
 public class RuleTests
 {
