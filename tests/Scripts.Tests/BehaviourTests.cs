@@ -13,7 +13,7 @@ using Xunit;
 /// <summary>
 /// One test for each thing the scripts do, each started the way the game starts it.
 /// </summary>
-public class JobTests
+public class BehaviourTests
 {
     static Rigidbody2D Body => Scene.player.GetComponent<Rigidbody2D>();
 
